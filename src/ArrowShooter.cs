@@ -34,6 +34,9 @@ public class ArrowShooter : MonoBehaviour
 
     void Start()
     {
+        directionSlider.onValueChanged.AddListener(SliderCallback);
+        angleSlider.onValueChanged.AddListener(AngleCallback);
+        powerSlider.onValueChanged.AddListener(PowerCallback);
         directionSlider.value = 50;
         powerSlider.value = 0;
         angleSlider.value = 0;
