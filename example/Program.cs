@@ -52,7 +52,7 @@ public static class Host
             }
             else if (!controlNames.Contains(words[0]))
             {
-                return "commands: " + string.Join(", ", controlNames) + ", wait (README.md tells more)";
+                return "commands: " + string.Join(", ", controlNames) + ", wait";
             }
             else if (GameObject.Find(words[0]) is GameObject control)
             {
@@ -95,7 +95,7 @@ public static class Host
         GameObject bow = GameObject.Find("Bow");
         Transform camera = Camera.main?.transform.parent;
         return $"{Engine.sceneName}: {GameManager.Instance.currentState}, score {GameManager.Instance.TotalScore}, icons on {Engine.All<Image>().Count(i => i.enabled)}, "
-            + $"power {Text("PowerLabel")}, angle {Text("AngleLabel")}, score label {Text("ScoreLabel")}, bow yaw {(bow == null ? "-" : Yaw(bow.transform.rotation).ToString("0.#"))}, "
+            + $"power {Text("PowerLabel")}, angle {Text("AngleLabel")}, label {Text("ScoreLabel")}, bow yaw {(bow == null ? "-" : Yaw(bow.transform.rotation).ToString("0.#"))}, "
             + $"camera on {(camera == null ? "-" : camera.gameObject.name)}, volume {AudioListener.volume}";
     }
 

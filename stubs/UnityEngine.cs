@@ -35,6 +35,7 @@ public static class Engine
             sceneName = nextScene;
             nextScene = null;
             scenes[sceneName]();
+            // The editor's scene view draws the gizmos once the scene is built.
             scene.ToList().ForEach(g => Send(g, "OnDrawGizmos"));
         }
         Wake();
@@ -111,7 +112,6 @@ public class Object
     public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
     {
         GameObject clone = Clone(original, null);
-        clone.name += "(Clone)";
         clone.transform.localPosition = position;
         clone.transform.localRotation = rotation;
         Engine.Wake();
@@ -294,20 +294,20 @@ public record struct Vector2(float x, float y);
 
 public record struct Vector3(float x, float y, float z)
 {
-    public static Vector3 zero => new Vector3(0, 0, 0);
-    public static Vector3 forward => new Vector3(0, 0, 1);
+    public static Vector3 zero => default;
+    public static Vector3 forward => new(0, 0, 1);
     public float sqrMagnitude => x * x + y * y + z * z;
 
-    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-    internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
+    internal static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 
 public record struct Quaternion(float x, float y, float z, float w)
 {
-    public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+    public static Quaternion identity => new(0, 0, 0, 1);
 
     // Turns about Z, then X, then Y, in degrees, as the engine does.
     public static Quaternion Euler(float x, float y, float z) => Turn(y, new Vector3(0, 1, 0)) * Turn(x, new Vector3(1, 0, 0)) * Turn(z, new Vector3(0, 0, 1));
@@ -315,7 +315,7 @@ public record struct Quaternion(float x, float y, float z, float w)
     static Quaternion Turn(float degrees, Vector3 axis)
     {
         Vector3 v = axis * MathF.Sin(degrees * MathF.PI / 360);
-        return new Quaternion(v.x, v.y, v.z, MathF.Cos(degrees * MathF.PI / 360));
+        return new(v.x, v.y, v.z, MathF.Cos(degrees * MathF.PI / 360));
     }
 
     public static Quaternion LookRotation(Vector3 forward)
@@ -324,9 +324,9 @@ public record struct Quaternion(float x, float y, float z, float w)
         return Euler(pitch * 180 / MathF.PI, MathF.Atan2(forward.x, forward.z) * 180 / MathF.PI, 0);
     }
 
-    public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+    public static Quaternion Inverse(Quaternion q) => new(-q.x, -q.y, -q.z, q.w);
 
-    public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+    public static Quaternion operator *(Quaternion a, Quaternion b) => new(
         a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
         a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
         a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w,
@@ -341,7 +341,7 @@ public record struct Quaternion(float x, float y, float z, float w)
 
 public record struct Color(float r, float g, float b, float a)
 {
-    public static Color green => new Color(0, 1, 0, 1);
+    public static Color green => new(0, 1, 0, 1);
 }
 
 public static class Mathf

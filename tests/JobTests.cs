@@ -15,7 +15,7 @@ public class JobTests
     {
         Console.SetOut(output);
         Console.SetError(errors);
-        PlayerPrefs.path = Path.GetTempFileName();
+        File.Delete(PlayerPrefs.path);
         AudioListener.volume = 1;
         Restart();
     }
