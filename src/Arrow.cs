@@ -55,7 +55,7 @@ public class Arrow : MonoBehaviour
 
     public void RegisterRingHit(int score)
     {
-        if (hasScored)
+        if (hasLanded || hasScored)
             return;
         hasScored = true;
 

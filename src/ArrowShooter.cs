@@ -24,7 +24,7 @@ public class ArrowShooter : MonoBehaviour
     public Animator animator;
 
     float currentDirection;
-    float currentPower;
+    float currentPower = 1f;
     float currentAngle;
 
     void Awake()
@@ -99,6 +99,7 @@ public class ArrowShooter : MonoBehaviour
 
         if (!GameManager.Instance.CanShoot())
             return;
+        GameManager.Instance.RegisterArrowLaunch();
 
         animator.SetTrigger("Shoot");
 

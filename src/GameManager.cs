@@ -12,6 +12,7 @@ public class GameManager : MonoBehaviour
 
     [SerializeField] int totalArrow = 5;
     [SerializeField] int arrowShot = 0;
+    [SerializeField] int arrowLaunched = 0;
     [SerializeField] int totalScore = 0;
 
     public GameState currentState = GameState.Title;
@@ -39,18 +40,23 @@ public class GameManager : MonoBehaviour
     {
         totalScore = 0;
         arrowShot = 0;
+        arrowLaunched = 0;
     }
 
     #region Game Logic
     public bool CanShoot()
     {
-        return arrowShot < totalArrow && currentState == GameState.Playing;
+        return arrowLaunched < totalArrow && currentState == GameState.Playing;
+    }
+
+    public void RegisterArrowLaunch()
+    {
+        arrowLaunched++;
     }
 
     public void RegisterArrowResult(int score)
     {
-        // Every arrow counts as shot only when it lands, not when it leaves the bow, so CanShoot
-        // stays true while arrows are in flight.
+        // An arrow counts as shot when it lands; CanShoot counts launches instead.
         arrowShot++;
         totalScore += score;
         

@@ -110,6 +110,8 @@ public class JobTests
         Do("wait 0.3");
         Assert.Same(Newest().transform, Camera.main.transform.parent);
         Assert.Equal(-4f, Camera.main.transform.localPosition.z);
+        Do("shoot", "shoot", "shoot", "shoot", "shoot");
+        Assert.Equal(5, Engine.All<Arrow>().Count);
     }
 
     [Fact]
